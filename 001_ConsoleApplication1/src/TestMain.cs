@@ -62,6 +62,7 @@ namespace ConsoleApplication1
                     var title = item.FieldValue<string>("Title");
                     var createdBy = item.CreatedBy;
                     var modifiedBy = item.ModifiedBy;
+                    Console.WriteLine("{0} created by {1}, modified by {2}", title, createdBy, modifiedBy);
                 }
             }
         }
