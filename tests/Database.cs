@@ -2,22 +2,12 @@ namespace Forum.Data.Tests
 {
     using Microsoft.Data.Sqlite;
 
-    /// <summary>
-    /// Temporary database files for the tests.
-    /// </summary>
     internal static class Database
     {
-        internal static string NewConnection()
-        {
-            return "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db") + ";Mode=ReadWrite";
-        }
-
-        /// <summary>
-        /// A new database made by UpdateSchema.
-        /// </summary>
+        // A new temporary database file made by UpdateSchema.
         internal static string Create()
         {
-            string connection = NewConnection();
+            string connection = "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db") + ";Mode=ReadWrite";
             using (ForumFluentModel context = new ForumFluentModel(connection))
             {
                 context.UpdateSchema();

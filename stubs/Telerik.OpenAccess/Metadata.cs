@@ -18,9 +18,7 @@ namespace Telerik.OpenAccess.Metadata
         public NameGenerator NameGenerator { get; } = new NameGenerator();
     }
 
-    /// <summary>
-    /// Names are taken from the properties as written; no other naming is done here.
-    /// </summary>
+    // Names are taken from the properties as written; no other naming is done here.
     public class NameGenerator
     {
         public bool RemoveCamelCase { get; set; }
@@ -56,9 +54,7 @@ namespace Telerik.OpenAccess.Metadata.Fluent
         All
     }
 
-    /// <summary>
-    /// Only one table per concrete type is done: an abstract class gets no table of its own.
-    /// </summary>
+    // An abstract class gets no table of its own.
     public enum InheritanceStrategy
     {
         TablePerConcreteType
@@ -97,19 +93,12 @@ namespace Telerik.OpenAccess.Metadata.Fluent
     public class MappingConfiguration
     {
         private static readonly ModuleBuilder ArtificialModule = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("ArtificialTypes"), AssemblyBuilderAccess.Run).DefineDynamicModule("ArtificialTypes");
-
         private static readonly Dictionary<string, Type> ArtificialTypes = new Dictionary<string, Type>();
 
         internal readonly List<PropertyConfiguration> Properties = new List<PropertyConfiguration>();
-
         internal readonly string FullName;
-
-        internal Type Type;
-
-        internal Type BaseType;
-
+        internal Type Type, BaseType;
         internal string Table;
-
         internal OptimisticConcurrencyControlStrategy? Concurrency;
 
         public MappingConfiguration(string name, string namespaceName)
@@ -168,10 +157,8 @@ namespace Telerik.OpenAccess.Metadata.Fluent
             return property;
         }
 
-        /// <summary>
-        /// Takes the base mapping's properties and concurrency, builds an artificial type once per
-        /// process and finds the field behind each property.
-        /// </summary>
+        // Takes the base mapping's properties and concurrency, builds an artificial type once per
+        // process with a public field for each member its base lacks, and finds each field.
         internal void Resolve(List<MappingConfiguration> mappings)
         {
             if (this.BaseType != null)
@@ -207,9 +194,7 @@ namespace Telerik.OpenAccess.Metadata.Fluent
         {
         }
 
-        /// <summary>
-        /// Only the properties given to HasProperty and HasAssociation are mapped.
-        /// </summary>
+        // Only the properties given to HasProperty and HasAssociation are mapped.
         public MappingConfiguration MapType(Func<T, object> mapping)
         {
             return this;
@@ -221,9 +206,7 @@ namespace Telerik.OpenAccess.Metadata.Fluent
             return this.Add(((MemberExpression)body).Member.Name, null);
         }
 
-        /// <summary>
-        /// A reference to another mapped class, stored as that object's key.
-        /// </summary>
+        // A reference to another mapped class, stored as that object's key.
         public PropertyConfiguration HasAssociation(Expression<Func<T, object>> property)
         {
             PropertyConfiguration association = this.HasProperty(property);
@@ -235,23 +218,10 @@ namespace Telerik.OpenAccess.Metadata.Fluent
     public class PropertyConfiguration
     {
         internal readonly Type Type;
-
-        internal string FieldName;
-
-        internal string ColumnName;
-
-        internal string ColumnType;
-
+        internal string FieldName, ColumnName, ColumnType;
         internal int Length;
-
-        internal bool Nullable;
-
-        internal bool IsKey;
-
-        internal bool Association;
-
+        internal bool Nullable, IsKey, Association;
         internal KeyGenerator? Generator;
-
         internal FieldInfo Field;
 
         internal PropertyConfiguration(string name, Type type)
@@ -321,9 +291,7 @@ namespace Telerik.OpenAccess.Metadata.Fluent
 
 namespace Telerik.OpenAccess.Metadata.Fluent.Advanced
 {
-    /// <summary>
-    /// Field names are used as given.
-    /// </summary>
+    // Field names are used as given.
     public class FieldNamingRules
     {
         public CaseChangeModes CaseMode { get; set; }
@@ -337,9 +305,6 @@ namespace Telerik.OpenAccess.Metadata.Fluent.Advanced
 
 namespace Telerik.OpenAccess.Metadata.Fluent.Artificial
 {
-    /// <summary>
-    /// Members of an artificial type, which is built at run time with a public field for each.
-    /// </summary>
     public static class ArtificialMappingExtensions
     {
         public static PropertyConfiguration HasArtificialIdentity<T>(this MappingConfiguration mapping, KeyGenerator generator)

@@ -13,25 +13,16 @@ namespace Telerik.OpenAccess
     public class OpenAccessContext : IDisposable
     {
         private static readonly MethodInfo GetFieldValue = typeof(SqliteDataReader).GetMethod("GetFieldValue");
-
         private readonly string connectionString;
-
         private readonly List<MappingConfiguration> tables;
+        private readonly List<object> added = new List<object>(), deleted = new List<object>();
 
-        private readonly List<object> added = new List<object>();
-
-        private readonly List<object> deleted = new List<object>();
-
-        /// <summary>
-        /// The column values of each tracked object as last read or saved.
-        /// </summary>
+        // The column values of each tracked object as last read or saved.
         private readonly Dictionary<object, object[]> original = new Dictionary<object, object[]>(ReferenceEqualityComparer.Instance);
 
         private readonly Dictionary<(MappingConfiguration, object), object> loaded = new Dictionary<(MappingConfiguration, object), object>();
 
-        /// <summary>
-        /// The connection is a name in the program's connectionStrings, else a connection string.
-        /// </summary>
+        // The connection is a name in the program's connectionStrings, else a connection string.
         public OpenAccessContext(string connection, BackendConfiguration backendConfiguration, MetadataSource metadataSource)
         {
             this.connectionString = ConfigurationManager.ConnectionStrings[connection]?.ConnectionString ?? connection;
@@ -48,9 +39,7 @@ namespace Telerik.OpenAccess
             return Activator.CreateInstance(this.MappingFor(fullTypeName).Type);
         }
 
-        /// <summary>
-        /// The values are read at SaveChanges, so fields set after Add are saved.
-        /// </summary>
+        // The values are read at SaveChanges, so fields set after Add are saved.
         public void Add(object entity)
         {
             this.added.Add(entity);
@@ -79,10 +68,7 @@ namespace Telerik.OpenAccess
             return (T)(this.Find(this.MappingFor(key.TypeName), key.Value) ?? throw new KeyNotFoundException("No " + key.TypeName + " has the key " + key.Value));
         }
 
-        /// <summary>
-        /// Inserts, updates the tracked objects whose values changed and deletes, in one
-        /// transaction; with concurrency "All" a row must still hold every value last read.
-        /// </summary>
+        // Inserts, updates the tracked objects whose values changed and deletes, in one transaction.
         public void SaveChanges()
         {
             List<object> changed = this.original.Keys.Where(item => !this.deleted.Contains(item) && !this.Values(item).SequenceEqual(this.original[item])).ToList();
@@ -102,20 +88,16 @@ namespace Telerik.OpenAccess
                     }
                 }
 
-                foreach (object item in changed)
+                foreach (object item in changed.Concat(this.deleted))
                 {
                     MappingConfiguration table = this.MappingFor(item.GetType().FullName);
                     SqliteCommand command = connection.CreateCommand();
-                    command.CommandText = $"UPDATE [{table.Table}] SET {string.Join(", ", table.Properties.Select(p => $"[{p.ColumnName}] = {Parameter(command, this.Get(item, p))}"))} WHERE {this.Where(command, table, item)}";
-                    Matched(command, item);
-                }
-
-                foreach (object item in this.deleted)
-                {
-                    MappingConfiguration table = this.MappingFor(item.GetType().FullName);
-                    SqliteCommand command = connection.CreateCommand();
-                    command.CommandText = $"DELETE FROM [{table.Table}] WHERE {this.Where(command, table, item)}";
-                    Matched(command, item);
+                    command.CommandText = this.deleted.Contains(item) ? $"DELETE FROM [{table.Table}]" : $"UPDATE [{table.Table}] SET {string.Join(", ", table.Properties.Select(p => $"[{p.ColumnName}] = {Parameter(command, this.Get(item, p))}"))}";
+                    command.CommandText += " WHERE " + this.Where(command, table, item);
+                    if (command.ExecuteNonQuery() == 0)
+                    {
+                        throw new DBConcurrencyException("The row of this " + table.FullName + " was changed or deleted by someone else.");
+                    }
                 }
 
                 transaction.Commit();
@@ -137,10 +119,7 @@ namespace Telerik.OpenAccess
             this.deleted.Clear();
         }
 
-        /// <summary>
-        /// Forgets pending adds and deletes and puts tracked objects back to their last read or
-        /// saved values.
-        /// </summary>
+        // Forgets pending adds and deletes and puts tracked objects back to their last read or saved values.
         public void ClearChanges()
         {
             this.added.Clear();
@@ -169,17 +148,7 @@ namespace Telerik.OpenAccess
             return name;
         }
 
-        private static void Matched(SqliteCommand command, object item)
-        {
-            if (command.ExecuteNonQuery() == 0)
-            {
-                throw new DBConcurrencyException("The row of this " + item.GetType().FullName + " was changed or deleted by someone else.");
-            }
-        }
-
-        /// <summary>
-        /// Matches the row by its key, or by every value last read where concurrency is "All".
-        /// </summary>
+        // Matches the row by its key, or by every value last read where concurrency is "All".
         private string Where(SqliteCommand command, MappingConfiguration table, object item)
         {
             object[] values = this.original[item];
@@ -202,9 +171,7 @@ namespace Telerik.OpenAccess
             return (table, this.Get(item, table.Key));
         }
 
-        /// <summary>
-        /// A column's value: the field's, or the key of the object that an association holds.
-        /// </summary>
+        // A column's value: the field's, or the key of the object that an association holds.
         private object Get(object item, PropertyConfiguration property)
         {
             object value = property.Field.GetValue(item);
@@ -233,9 +200,7 @@ namespace Telerik.OpenAccess
             return this.loaded.TryGetValue((table, key), out object item) ? item : this.Read(table, key).FirstOrDefault();
         }
 
-        /// <summary>
-        /// Reads the table's rows, or the one with the key; a row already read gives the same object.
-        /// </summary>
+        // Reads the table's rows, or the one with the key; a row already read gives the same object.
         private List<object> Read(MappingConfiguration table, object key)
         {
             List<object[]> rows = new List<object[]>();

@@ -21,7 +21,6 @@ namespace Telerik.OpenAccess.Data.Common
     internal class SchemaHandler : ISchemaHandler
     {
         private readonly string connectionString;
-
         private readonly IEnumerable<MappingConfiguration> tables;
 
         internal SchemaHandler(string connectionString, IEnumerable<MappingConfiguration> tables)
@@ -30,10 +29,7 @@ namespace Telerik.OpenAccess.Data.Common
             this.tables = tables;
         }
 
-        /// <summary>
-        /// Scripts only the tables and columns that the database lacks; opening a missing
-        /// database fails.
-        /// </summary>
+        // Scripts only the tables and columns that the database lacks; opening a missing database fails.
         public string CreateUpdateDDLScript(object parameters)
         {
             StringBuilder script = new StringBuilder();
