@@ -4,10 +4,10 @@ namespace Forum.Data.Tests
 
     internal static class Database
     {
-        // A new temporary database file made by UpdateSchema.
-        internal static string Create()
+        // Runs UpdateSchema, by default on a new temporary database file.
+        internal static string Create(string connection = null)
         {
-            string connection = "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db") + ";Mode=ReadWrite";
+            connection = connection ?? "Data Source=" + Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db") + ";Mode=ReadWrite";
             using (ForumFluentModel context = new ForumFluentModel(connection))
             {
                 context.UpdateSchema();

@@ -20,10 +20,7 @@ namespace Forum.Data.Tests
             string connection = Database.Create();
             Database.Query(connection, "DROP TABLE Spyder2; ALTER TABLE Spyder DROP COLUMN Title; INSERT INTO Spyder (CreatedBy) VALUES ('kept')");
 
-            using (ForumFluentModel context = new ForumFluentModel(connection))
-            {
-                context.UpdateSchema();
-            }
+            Database.Create(connection);
 
             Assert.Equal("Spyder,Spyder2", Database.Query(connection, Tables));
             Assert.Equal("kept", Database.Query(connection, "SELECT CreatedBy FROM Spyder WHERE Title IS NULL"));
@@ -35,10 +32,7 @@ namespace Forum.Data.Tests
             string connection = Database.Create();
             object version = Database.Query(connection, "PRAGMA schema_version");
 
-            using (ForumFluentModel context = new ForumFluentModel(connection))
-            {
-                context.UpdateSchema();
-            }
+            Database.Create(connection);
 
             Assert.Equal(version, Database.Query(connection, "PRAGMA schema_version"));
         }

@@ -65,7 +65,7 @@ namespace Telerik.OpenAccess
 
         public T GetObjectByKey<T>(ObjectKey key)
         {
-            return (T)(this.Find(this.MappingFor(key.TypeName), key.Value) ?? throw new KeyNotFoundException("No " + key.TypeName + " has the key " + key.Value));
+            return (T)(this.Find(this.MappingFor(key.TypeName), key.Value) ?? throw new KeyNotFoundException(key.TypeName + " " + key.Value));
         }
 
         // Inserts, updates the tracked objects whose values changed and deletes, in one transaction.
@@ -96,7 +96,7 @@ namespace Telerik.OpenAccess
                     command.CommandText += " WHERE " + this.Where(command, table, item);
                     if (command.ExecuteNonQuery() == 0)
                     {
-                        throw new DBConcurrencyException("The row of this " + table.FullName + " was changed or deleted by someone else.");
+                        throw new DBConcurrencyException(table.FullName + " changed by someone else");
                     }
                 }
 

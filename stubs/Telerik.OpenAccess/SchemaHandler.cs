@@ -38,18 +38,10 @@ namespace Telerik.OpenAccess.Data.Common
                 foreach (MappingConfiguration table in this.tables)
                 {
                     SqliteCommand command = connection.CreateCommand();
-                    command.CommandText = "SELECT name FROM pragma_table_info(@table)";
+                    command.CommandText = "SELECT group_concat(name, '|') FROM pragma_table_info(@table)";
                     command.Parameters.AddWithValue("@table", table.Table);
-                    List<string> columns = new List<string>();
-                    using (SqliteDataReader reader = command.ExecuteReader())
-                    {
-                        while (reader.Read())
-                        {
-                            columns.Add(reader.GetString(0));
-                        }
-                    }
-
-                    if (columns.Count == 0)
+                    string[] columns = (command.ExecuteScalar() as string)?.Split('|');
+                    if (columns == null)
                     {
                         script.Append(CreateTable(table));
                     }
