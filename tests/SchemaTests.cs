@@ -11,7 +11,7 @@ namespace Forum.Data.Tests
         {
             string connection = Database.Create();
 
-            Assert.Equal("Spyder,Spyder2", Database.Query(connection, Tables));
+            Assert.Equal("ForumPost,ForumThread,Spyder,Spyder2", Database.Query(connection, Tables));
         }
 
         [Fact]
@@ -22,7 +22,7 @@ namespace Forum.Data.Tests
 
             Database.Create(connection);
 
-            Assert.Equal("Spyder,Spyder2", Database.Query(connection, Tables));
+            Assert.Equal("ForumPost,ForumThread,Spyder,Spyder2", Database.Query(connection, Tables));
             Assert.Equal("kept", Database.Query(connection, "SELECT CreatedBy FROM Spyder WHERE Title IS NULL"));
         }
 

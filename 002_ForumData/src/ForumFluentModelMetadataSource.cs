@@ -38,6 +38,8 @@ namespace Forum.Data
             this.MapDataItem(mappings);
             this.MapSpyder(mappings);
             this.MapSpyder2(mappings);
+            this.MapForumThread(mappings);
+            this.MapForumPost(mappings);
             
             return mappings;
         }
@@ -82,6 +84,30 @@ namespace Forum.Data
             entity.FieldNamingRules.CaseMode = CaseChangeModes.DoNotChange;
             entity.HasArtificialIdentity<int>(Telerik.OpenAccess.Metadata.KeyGenerator.Identity).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"id").ToColumn(@"Id").HasColumnType(@"int").HasPrecision(0).HasScale(0).IsNotNullable();
             entity.HasArtificialStringProperty(@"Title").WithDataAccessKind(DataAccessKind.ReadWrite).ToColumn(@"Title").HasColumnType(@"nvarchar").HasLength(128).IsNullable();
+            mappings.Add(entity);
+        }
+
+        private void MapForumThread(List<MappingConfiguration> mappings)
+        {
+            MappingConfiguration<Forum.Data.Model.ForumThread> entity = new MappingConfiguration<Forum.Data.Model.ForumThread>();
+            entity.MapType().ToTable("ForumThread");
+            // The Guid key is supplied by the caller, as the model's constructors say.
+            entity.HasProperty(p => p.Id).IsIdentity().WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"id").ToColumn(@"Id").HasColumnType(@"uniqueidentifier").IsNotNullable();
+            entity.HasProperty(p => p.ApplicationName).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"appName").ToColumn(@"ApplicationName").HasColumnType(@"nvarchar").HasLength(255).IsNullable();
+            entity.HasProperty(p => p.Title).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"title").ToColumn(@"Title").HasColumnType(@"nvarchar").HasLength(255).IsNullable();
+            mappings.Add(entity);
+        }
+
+        private void MapForumPost(List<MappingConfiguration> mappings)
+        {
+            MappingConfiguration<Forum.Data.Model.ForumPost> entity = new MappingConfiguration<Forum.Data.Model.ForumPost>();
+            entity.MapType().ToTable("ForumPost");
+            entity.HasProperty(p => p.Id).IsIdentity().WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"id").ToColumn(@"Id").HasColumnType(@"uniqueidentifier").IsNotNullable();
+            entity.HasProperty(p => p.ApplicationName).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"appName").ToColumn(@"ApplicationName").HasColumnType(@"nvarchar").HasLength(255).IsNullable();
+            entity.HasProperty(p => p.DateCreated).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"dateCreated").ToColumn(@"DateCreated").HasColumnType(@"datetime").IsNotNullable();
+            entity.HasProperty(p => p.IsPublished).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"isPublished").ToColumn(@"IsPublished").HasColumnType(@"bit").IsNotNullable();
+            // The thread is stored as its Id and read back as that ForumThread.
+            entity.HasAssociation(p => p.Thread).WithDataAccessKind(DataAccessKind.ReadWrite).HasFieldName(@"thread").ToColumn(@"ThreadId").HasColumnType(@"uniqueidentifier").IsNullable();
             mappings.Add(entity);
         }
     }
