@@ -24,7 +24,7 @@ namespace Forum.Data.Tests
 
         private static string[] Run(string folder)
         {
-            ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "001_ConsoleApplication1.dll"));
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "ConsoleApplication1.dll"));
             start.WorkingDirectory = folder;
             start.RedirectStandardOutput = true;
             using (Process process = Process.Start(start))
