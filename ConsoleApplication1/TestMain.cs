@@ -56,13 +56,9 @@ namespace ConsoleApplication1
 
                 // Reads every Spyder record, including the ten seeded ones and the two added
                 // above.
-                var allItems = context.GetAll("Forum.Data.Model.Spyder").Cast<DataItem>();
-                foreach (var item in allItems)
+                foreach (var item in context.GetAll("Forum.Data.Model.Spyder").Cast<DataItem>())
                 {
-                    var title = item.FieldValue<string>("Title");
-                    var createdBy = item.CreatedBy;
-                    var modifiedBy = item.ModifiedBy;
-                    Console.WriteLine("{0} created by {1}, modified by {2}", title, createdBy, modifiedBy);
+                    Console.WriteLine("{0} created by {1}, modified by {2}", item.FieldValue<string>("Title"), item.CreatedBy, item.ModifiedBy);
                 }
             }
         }

@@ -14,9 +14,7 @@ namespace Forum.Data
     {
         protected override IList<MappingConfiguration> PrepareMapping()
         {
-            List<MappingConfiguration> mappings = this.GetMapping().ToList();
-            
-            return mappings;
+            return this.GetMapping().ToList();
         }
 
         protected override void SetContainerSettings(MetadataContainer container)
